@@ -1,0 +1,25 @@
+using norsaFen.Shared.Data;
+using norsaFen.Shared.Runtime.Dtos;
+
+namespace norsaFen.Shared
+{
+    public static class EventExtensions
+    {
+        public static TimelineEvent ToTimelineEvent(this TimelineEventDto eventDto)
+        {
+            var result = new TimelineEvent
+            {
+                Id = eventDto.EventId,
+                VehicleId = eventDto.VehicleId,
+                DriverId = eventDto.DriverId,
+                PartnerId = eventDto.Partner?.Id,
+                EventType = TimelineEventType.LifetimeEvent,
+                EventTime = eventDto.EventTime,
+                Title = eventDto.Title,
+                Subtitle = eventDto.Subtitle,
+                Description = eventDto.Description
+            };
+            return result;
+        }
+    }
+}
