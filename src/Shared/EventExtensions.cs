@@ -13,7 +13,7 @@ namespace norsaFen.Shared
                 VehicleId = eventDto.VehicleId,
                 DriverId = eventDto.DriverId,
                 PartnerId = eventDto.Partner?.Id,
-                EventType = TimelineEventType.LifetimeEvent,
+                EventType = System.Enum.TryParse(eventDto.EventType, out TimelineEventType eventType) ? eventType : TimelineEventType.LifetimeEvent,
                 EventTime = eventDto.EventTime,
                 Title = eventDto.Title,
                 Subtitle = eventDto.Subtitle,

@@ -81,7 +81,7 @@ namespace norsaFen.Shared
             // sends just newer ones.
             string lastTimelineEventQuery = "select max(id) from timeline_events where event_type=? and driver_id=? and vehicle_id=?";
             var lastId =
-                await database.ExecuteScalarAsync<long>(lastTimelineEventQuery, (int)TimelineEventType.FuelEvent, DriverId, VehicleId).ConfigureAwait(false);
+                await database.ExecuteScalarAsync<long>(lastTimelineEventQuery, (int)TimelineEventType.Fuel, DriverId, VehicleId).ConfigureAwait(false);
 
             var timelineEventDtos = await GetFuelEventsAsync(lastId).ConfigureAwait(false);
 

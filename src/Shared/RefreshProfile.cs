@@ -26,6 +26,7 @@ namespace norsaFen.Shared
                     {
                         var driverId = Runtime.Session.Current.Profile.DriverId.GetValueOrDefault();
                         var vehicleId = Runtime.Session.Current.CurrentVehicleId.GetValueOrDefault();
+                        await new EventSync(Runtime.Session.Current.ApiClient, Data.Database.MainDb) { DriverId = driverId, VehicleId = vehicleId }.StartSync().ConfigureAwait(false);
                     }
                 }
                 catch (Exception e)

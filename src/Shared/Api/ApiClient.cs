@@ -61,7 +61,7 @@ namespace norsaFen.Shared.Api
 		{
 			var handler = CreateClientHandler == null ? new HttpClientHandler() : CreateClientHandler();
 			handler.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
-			var client = new HttpClient();
+			var client = new HttpClient(handler);
 			if (!string.IsNullOrEmpty(this.AuthenticationToken))
 			{
 				client.DefaultRequestHeaders.Add("Login-Token", this.AuthenticationToken);

@@ -249,7 +249,7 @@ namespace norsaFen.Shared.Runtime
                 this.RestrictCategoryBrands = new Dictionary<int, List<string>>();
 
             this.sessionData = sessionData;
-            ApiClient = new ApiClient("https://reporting.fleetportal.example/api/mobile")
+            ApiClient = new ApiClient(Environment.GetEnvironmentVariable("NORSAFEN_API_URL") ?? "https://reporting.fleetportal.example/api/mobile")
             {
                 AuthenticationToken = sessionData.LoginToken
             };
