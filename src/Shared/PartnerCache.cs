@@ -103,10 +103,10 @@ namespace norsaFen.Shared
 
         public async Task<QuadTree<QuadTreeItemAdapter<Partner>>> GetSearchTreeAsync()
         {
-            if (refreshTask == null)
+            if (refreshTask == null || searchTree == null)
             {
-                // The first search starts a refresh; later searches only await the last refresh
-                // task.
+                // The first search, and the first after a filter change, starts a refresh; later
+                // searches only await the last refresh task.
                 await RefreshAsync();
             }
             else
