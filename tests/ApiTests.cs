@@ -23,7 +23,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public async Task Login_GoodPasswordGivesToken_WrongOneTheServersMessage()
 		{
-			await Phone.ResetAsync();
+			await AppFixture.ResetAsync();
 			var token = await Session.Current.LoginAsync(" mmuster ", "geheim1");
 			Assert.Equal("mmuster", BackendServer.Tokens[token]);
 
@@ -34,7 +34,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public async Task RefreshProfile_FillsTheSessionAndPicksTheFirstActiveVehicle()
 		{
-			await Phone.LoginAsync();
+			await AppFixture.LoginAsync();
 			var session = Session.Current;
 			Assert.Equal("Max Mustermann", session.Profile.Name);
 			Assert.Equal(new long[] { 4711, 4712, 4713 }, session.Vehicles.Select(v => v.Id).OrderBy(i => i));
@@ -61,7 +61,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public async Task TimelineSync_StoresTheVehiclesEventsAndASecondRunOnlyNewerOnes()
 		{
-			await Phone.LoginAsync();
+			await AppFixture.LoginAsync();
 			await RefreshProfile.ExecuteInBackgroundAsync();
 			var events = await Database.MainDb.Table<TimelineEvent>().ToListAsync();
 			Assert.All(events, e => Assert.Equal(4712, e.VehicleId));
@@ -76,7 +76,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public async Task CashExpense_ClaimAndReceiptImageReachTheServer()
 		{
-			await Phone.LoginAsync();
+			await AppFixture.LoginAsync();
 			var id = Guid.NewGuid();
 			var line = new CashExpenseLineRequestDto { CashExpenseRequestId = id, Number = 1, Amount = 12.5m, Milage = 20100, Reason = "Waschanlage", Timestamp = DateTime.Now };
 			await Session.Current.PostCashExpenseHeaderRequest(new CashExpensesRequestDto { Id = id, ClientId = 285, VehicleId = 4712, Iban = "DE02120300000000202051", AmountTotal = 12.5m, Lines = new List<CashExpenseLineRequestDto> { line } });
@@ -89,7 +89,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public async Task Logout_EndsTheTokenAtTheServerAndClearsTheSession()
 		{
-			await Phone.LoginAsync();
+			await AppFixture.LoginAsync();
 			var token = Session.Current.Token;
 			await Session.Current.LogoutAsync();
 
@@ -101,7 +101,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public async Task ServiceApprovalNotes_NameApproverAndThresholdPerVehicle()
 		{
-			await Phone.LoginAsync();
+			await AppFixture.LoginAsync();
 			var de = Extensions.RenderServiceFreigaben("de");
 			var en = Extensions.RenderServiceFreigaben("en");
 
@@ -113,7 +113,7 @@ namespace norsaFen.Tests
 			Assert.Contains("<b>Accident repairs:</b> Approval by vehicle owner.", en);
 
 			// One vehicle gets no plate heading.
-			await Phone.LoginAsync("kfahrer", "geheim2");
+			await AppFixture.LoginAsync("kfahrer", "geheim2");
 			Assert.DoesNotContain("<b>B-KF 512</b>", Extensions.RenderServiceFreigaben("de"));
 		}
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using Backend;
+using norsaFen.Droid.Tools;
 using norsaFen.Shared.Actions;
 using norsaFen.Shared.DeviceManagement;
 using norsaFen.Shared.Runtime;
@@ -14,25 +15,34 @@ namespace norsaFen.Tests
 	/// <summary>
 	/// A fresh phone: its own personal folder, the web API stand-in on 127.0.0.1 and the app's bootstrap.
 	/// </summary>
-	public static class Phone
+	public static class AppFixture
 	{
 		public const string ApiUrl = "http://127.0.0.1:5399";
 
-		static Phone()
+		static AppFixture()
 		{
 			BackendServer.Start(ApiUrl);
 			Environment.SetEnvironmentVariable("NORSAFEN_API_URL", ApiUrl + "/api/mobile");
 		}
 
 		/// <summary>
-		/// Points HOME at a new folder and runs the app's bootstrap on the bundled database.
+		/// Points HOME at a new folder: a phone the app has never run on.
 		/// </summary>
-		public static async Task ResetAsync()
+		public static void NewHome()
 		{
 			var home = Path.Combine(Path.GetTempPath(), "norsaFen-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(home);
 			Environment.SetEnvironmentVariable("HOME", home);
-			Device.DeviceResolver = new TestDeviceResolver();
+		}
+
+		/// <summary>
+		/// A new phone with the app's bootstrap run on the bundled database, as the application does.
+		/// </summary>
+		public static async Task ResetAsync()
+		{
+			NewHome();
+			Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create);
+			Device.DeviceResolver = new AndroidDeviceResolver();
 			using (var mainDb = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Assets", "main.db")))
 				await BootStrapper.ExecuteAsync(mainDb);
 		}
@@ -45,11 +55,6 @@ namespace norsaFen.Tests
 			await ResetAsync();
 			Session.Current.Token = await Session.Current.LoginAsync(name, password);
 			await Session.Current.RefreshProfileAsync();
-		}
-
-		class TestDeviceResolver : IDeviceResolver
-		{
-			public Task<Device> Resolve() => Task.FromResult(new Device { Platform = DevicePlatform.Android, DeviceToken = "device-1" });
 		}
 	}
 }

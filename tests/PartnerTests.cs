@@ -20,7 +20,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public async Task Store_LoadsCategoriesWithTheirBrands()
 		{
-			await Phone.ResetAsync();
+			await AppFixture.ResetAsync();
 			var workshop = Category.GetById(Category.IdWorkshop);
 			Assert.Equal("Werkstatt", workshop.NameDe);
 			Assert.Equal(5, Store.Instance.Categories.Count());
@@ -30,7 +30,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public async Task PartnerQuery_FiltersByCategoryAndBrandAndShiftsSharedPositions()
 		{
-			await Phone.ResetAsync();
+			await AppFixture.ResetAsync();
 			var all = await new PartnerQuery(Database.MainDb) { CategoryId = Category.IdWorkshop, BrandId = new List<string>() }.GetPartnersAsync();
 			var vw = await Store.Instance.LoadAllPartnersForCategoryAndBrandAsync(Category.IdWorkshop, new List<string> { "vw" });
 
@@ -50,7 +50,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public async Task PartnerQuery_KeepsToTheProfilesBrandRestriction()
 		{
-			await Phone.LoginAsync();
+			await AppFixture.LoginAsync();
 			var tires = await new PartnerQuery(Database.MainDb) { CategoryId = Category.IdTires, BrandId = new List<string>() }.GetPartnersAsync();
 
 			Assert.NotEmpty(tires);
@@ -60,7 +60,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public async Task PartnerCache_FindsTheCategorysPartnersInTheBounds()
 		{
-			await Phone.ResetAsync();
+			await AppFixture.ResetAsync();
 			var cache = new PartnerCache { CategoryId = Category.IdFillingStation, BrandId = new List<string>() };
 			var inHamburg = (await cache.SearchAsync(Hamburg)).ToList();
 			var everywhere = (await cache.SearchAsync()).ToList();
@@ -76,7 +76,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public async Task ClusterManager_GroupsNearPartnersAndSplitsThemWhenZoomingIn()
 		{
-			await Phone.ResetAsync();
+			await AppFixture.ResetAsync();
 			var cache = new PartnerCache { CategoryId = Category.IdWorkshop, BrandId = new List<string>() };
 			var manager = new ClusterManager<Partner>(await cache.GetSearchTreeAsync());
 			var visible = Hamburg.ToBounds();

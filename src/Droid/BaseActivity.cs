@@ -14,14 +14,13 @@ using Android.Support.V4.Widget;
 using Android.Support.V7.App;
 using Android.Views;
 using Android.Widget;
-using Java.Interop;
 using Java.Lang;
 using Java.Util;
 using norsaFen.Droid.Contact;
 using norsaFen.Droid.Preferences;
 using norsaFen.Shared;
 using norsaFen.Shared.Data;
-using norsaFen.Shared.Data.Database;
+using static norsaFen.Shared.Data.Database;
 using norsaFen.Shared.Runtime;
 using Object = Java.Lang.Object;
 

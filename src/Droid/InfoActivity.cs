@@ -107,7 +107,7 @@ namespace norsaFen.Droid
             // The number is read again from the intent at click time; the dialog shows the
             // formatted question and cost notice, while StartCall gets the raw value.
             var tel = Intent.GetStringExtra(TELEFONE);
-            var formatted = Formatter.Do(tel, Locale.Default.GetDisplayLanguage(Locale.Default));
+            var formatted = Formatter.Do(tel, Locale.Default.Language);
 
             var builder = new AlertDialog.Builder(this, Resource.Style.RalnedorAlertDialogStyle);
             builder.SetTitle(formatted.Question);

@@ -5,7 +5,6 @@ using Android.Widget;
 using norsaFen.Shared;
 using norsaFen.Shared.Runtime;
 using Android.Support.V4.Widget;
-using OxyPlot.Xamarin.Android;
 using Android.Views;
 using System;
 using Toolbar = Android.Support.V7.Widget.Toolbar;

@@ -26,6 +26,7 @@ namespace norsaFen.Droid.Contact
             recyclerView.SetLayoutManager(new LinearLayoutManager(this));
 
             recyclerView.SetAdapter(contactAdapter);
+            recyclerView.AddOnItemTouchListener(new ContactCardTouchListener(this));
         }
 
         /// <summary>

@@ -28,9 +28,9 @@ namespace norsaFen.Droid.Contact
             // the list.
             if (rv.FindChildViewUnder(e.GetX(), e.GetY()) is CardView cardView && gestureDetector.OnTouchEvent(e))
             {
-                // Question and cost text are built from the number and the device's display
-                // language.
-                var message = Formatter.Do((string) cardView.Tag, Locale.Default.GetDisplayLanguage(Locale.Default));
+                // Question and cost text are built from the number and the device's language
+                // code.
+                var message = Formatter.Do((string) cardView.Tag, Locale.Default.Language);
                 var builder = new AlertDialog.Builder((Activity) context, Resource.Style.Theme_Quamedex_AlertDialog);
                 builder.SetTitle(message.Question);
                 builder.SetMessage(message.CostInfo);

@@ -11,7 +11,6 @@ using norsaFen.Shared.Data;
 using Com.Sothree.Slidinguppanel;
 using Android.Runtime;
 using Android.Support.Design.Widget;
-using norsaFen.Droid.Home;
 using norsaFen.Droid.Tools;
 using norsaFen.Shared.Geometry;
 using norsaFen.Shared.Runtime;

@@ -15,7 +15,7 @@ using norsaFen.Shared.Runtime;
 using norsaFen.Shared.droid.Clustering;
 using Android.Locations;
 using Android.OS;
-using norsaFen.Shared.Runtime.Resources;
+using LatLng = Android.Gms.Maps.Model.LatLng;
 
 namespace norsaFen.Droid.Service
 {

@@ -39,7 +39,7 @@ namespace norsaFen.Droid.Tools
 		{
 			//This lets the webview to launch telephone app for calling the number
 			if (url.StartsWith("tel", StringComparison.OrdinalIgnoreCase)) {
-				Message message = Formatter.Do(url, Java.Util.Locale.Default.GetDisplayLanguage(Java.Util.Locale.Default));
+				Message message = Formatter.Do(url, Java.Util.Locale.Default.Language);
 
 				AlertDialog.Builder builder = new AlertDialog.Builder(_activity, Resource.Style.AlertDialogTheme);
 				builder.SetTitle(message.Question);
