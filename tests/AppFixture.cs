@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using Backend;
 using norsaFen.Droid.Tools;
@@ -17,12 +19,15 @@ namespace norsaFen.Tests
 	/// </summary>
 	public static class AppFixture
 	{
-		public const string ApiUrl = "http://127.0.0.1:5399";
-
 		static AppFixture()
 		{
-			BackendServer.Start(ApiUrl);
-			Environment.SetEnvironmentVariable("NORSAFEN_API_URL", ApiUrl + "/api/mobile");
+			// A free port on this machine, so test runs side by side do not meet.
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			var apiUrl = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			BackendServer.Start(apiUrl);
+			Environment.SetEnvironmentVariable("NORSAFEN_API_URL", apiUrl + "/api/mobile");
 		}
 
 		/// <summary>
