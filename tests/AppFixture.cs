@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using Backend;
 using norsaFen.Droid.Tools;
@@ -21,6 +22,9 @@ namespace norsaFen.Tests
 	{
 		static AppFixture()
 		{
+			// Test threads wait by blocking pool threads; enough of them keep the app's own pool work
+			// (continuations posted to its UI thread) from queueing behind them.
+			ThreadPool.SetMinThreads(32, 32);
 			// A free port on this machine, so test runs side by side do not meet.
 			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
