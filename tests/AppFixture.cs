@@ -21,6 +21,9 @@ namespace norsaFen.Tests
 	{
 		static AppFixture()
 		{
+			// The app, the web API stand-in and the test runner share one pool on a 2-core machine; a starved
+			// pool delays the splash screen's task past the phone's settle time.
+			System.Threading.ThreadPool.SetMinThreads(16, 16);
 			// A free port on this machine, so test runs side by side do not meet.
 			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
