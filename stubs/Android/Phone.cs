@@ -387,7 +387,7 @@ namespace AndroidHost
 			foreach (var child in Children(view).ToList())
 				Print(sb, child, inner);
 			if (view is NavigationView nav)
-				sb.AppendLine(pad + "menu: " + string.Join(" | ", ((HostMenu)nav.Menu).Shown.Select(i => i.Title)));
+				sb.AppendLine(pad + "menu: " + string.Join(" | ", ((HostMenu)nav.Menu).Shown.Select(i => i.Checked ? i.Title + " (checked)" : i.Title)));
 		}
 
 		private string Line(View view)
