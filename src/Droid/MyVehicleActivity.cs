@@ -58,6 +58,19 @@ namespace norsaFen.Droid
         }
 
         /// <summary>
+        /// A vehicle chosen in the drawer gets its own events listed (and synced).
+        /// </summary>
+        protected override void OnProfileChanged(object sender, EventArgs args)
+        {
+            base.OnProfileChanged(sender, args);
+            RunOnUiThread(() =>
+            {
+                if (eventAdapter.VehicleId != Session.Current.CurrentVehicleId)
+                    recyclerView.SetAdapter(eventAdapter = new MyVehicleEventAdapter());
+            });
+        }
+
+        /// <summary>
         /// Inflates the vehicle menu whose entries OnResume selects and hides.
         /// </summary>
         public override bool OnCreateOptionsMenu(IMenu menu)

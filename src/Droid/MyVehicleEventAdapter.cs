@@ -18,6 +18,9 @@ namespace norsaFen.Droid
 	{
 		private List<TimelineEvent> events = new List<TimelineEvent>();
 
+		/// <summary>The vehicle whose events are listed: the current one when the adapter was made.</summary>
+		public long? VehicleId { get; } = Session.Current.CurrentVehicleId;
+
 		public MyVehicleEventAdapter()
 		{
 			if (Session.Current.IsDemo)
@@ -35,10 +38,9 @@ namespace norsaFen.Droid
 
 		private async Task QueryAsync()
 		{
-			var vehicleId = Session.Current.CurrentVehicleId;
-			if (vehicleId == null)
+			if (VehicleId == null)
 				return;
-			events = await Database.MainDb.QueryAsync<TimelineEvent>("select * from timeline_events where vehicle_id = ? order by event_time desc", vehicleId);
+			events = await Database.MainDb.QueryAsync<TimelineEvent>("select * from timeline_events where vehicle_id = ? order by event_time desc", VehicleId);
 			NotifyDataSetChanged();
 		}
 
