@@ -447,7 +447,9 @@ namespace norsaFen.Droid
 				return true;
 			}
 
-			if (menuItem.ItemId == Resource.Id.nav_changeVehicle)
+			// menu_my_vehicle is the vehicle screen's own entry (it selects it); a demo session, which
+			// hides nav_changeVehicle, reaches the screen through it.
+			if (menuItem.ItemId == Resource.Id.nav_changeVehicle || menuItem.ItemId == Resource.Id.menu_my_vehicle)
 			{
 				// Tapping the entry for the screen already open does nothing instead of stacking a
 				// duplicate activity.
