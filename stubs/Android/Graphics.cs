@@ -1,4 +1,4 @@
-// Stands in for Mono.Android's drawing types (Android.Graphics, .Drawables, .Drawables.Shapes) and the support library's ContextCompat: nothing is drawn.
+// Stands in for Mono.Android's drawing types (Android.Graphics, .Drawables, .Drawables.Shapes) and the support library's ContextCompat: nothing is drawn, a bitmap only keeps the text drawn on it.
 using Android.Content;
 using AndroidHost;
 
@@ -19,6 +19,8 @@ namespace Android.Graphics
 	public class Bitmap : Java.Lang.Object
 	{
 		internal int Width, Height;
+		/// <summary>The text drawn on it.</summary>
+		internal string Text = "";
 		public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap { Width = width, Height = height };
 		public void EraseColor(int color) { }
 
@@ -30,7 +32,8 @@ namespace Android.Graphics
 
 	public class Canvas : Java.Lang.Object
 	{
-		public Canvas(Bitmap bitmap) { }
+		internal readonly Bitmap Bitmap;
+		public Canvas(Bitmap bitmap) { Bitmap = bitmap; }
 		public void Translate(float dx, float dy) { }
 		public void DrawLine(float startX, float startY, float stopX, float stopY, Paint paint) { }
 	}

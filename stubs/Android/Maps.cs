@@ -246,7 +246,7 @@ namespace Android.Gms.Maps.Model
 		public const float HueAzure = 210;
 
 		public static BitmapDescriptor DefaultMarker(float hue) => new BitmapDescriptor(hue == HueRed ? "red" : hue == HueAzure ? "azure" : "hue " + hue);
-		public static BitmapDescriptor FromBitmap(Bitmap image) => new BitmapDescriptor($"bitmap {image.Width}x{image.Height}");
+		public static BitmapDescriptor FromBitmap(Bitmap image) => new BitmapDescriptor($"bitmap {image.Width}x{image.Height} \"{image.Text}\"");
 	}
 
 	public class MarkerOptions : Java.Lang.Object

@@ -210,7 +210,8 @@ namespace AndroidHost
 			Settle();
 		}
 
-		public void Settle() => Until(() => host.Looper.Quiet >= 300 && (host.Looper.Pending == 0 || host.Looper.Quiet >= 2000), Timeout);
+		/// <summary>Work queued for the thread pool (a task whose continuation comes back to the UI thread) is waited for too.</summary>
+		public void Settle() => Until(() => host.Looper.Quiet >= 300 && ThreadPool.PendingWorkItemCount == 0 && (host.Looper.Pending == 0 || host.Looper.Quiet >= 2000), Timeout);
 
 		private static bool Until(Func<bool> condition, TimeSpan timeout)
 		{

@@ -236,6 +236,12 @@ namespace Android.Widget
 
 		public string Text { get => text; set => text = value ?? ""; }
 		public void SetTextColor(Color color) { }
+
+		protected override void OnDraw(Canvas canvas)
+		{
+			if (canvas.Bitmap != null)
+				canvas.Bitmap.Text += Text;
+		}
 	}
 
 	[Register("android.widget.EditText")]
