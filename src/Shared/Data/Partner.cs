@@ -49,6 +49,13 @@ namespace norsaFen.Shared.Data
 		public GeoLocation Location => new GeoLocation(Latitude, Longitude);
 
 		/// <summary>
+		/// The same partner whichever query read it: the map finds a partner picked in the list by it.
+		/// </summary>
+		public override bool Equals(object obj) => obj is Partner p && p.Id == Id;
+
+		public override int GetHashCode() => Id.GetHashCode();
+
+		/// <summary>
 		/// The services shown under a partner with a pick-up radius, joined by " · ".
 		/// </summary>
 		public string GetInfoText()
