@@ -66,11 +66,12 @@ namespace norsaFen.Shared
             if (refreshTask != null)
             {
                 // A refresh already running is awaited first, then a fresh one starts with the
-                // filter as it is now.
+                // filter as it is now. The task is taken now: another waiter may clear the field.
+                var previous = refreshTask;
                 return Task.Run(async () =>
                 {
                     // need to wait for previous refresh first
-                    await refreshTask;
+                    await previous;
                     refreshTask = null;
                     await RefreshAsync();
                 });
@@ -86,16 +87,17 @@ namespace norsaFen.Shared
 
                 var partners = await query.GetPartnersAsync().ConfigureAwait(false);
 
-                // partners are changed - new search tree
-                searchTree = new QuadTree<QuadTreeItemAdapter<Partner>>(); ;
+                // partners are changed - new search tree, handed out only when it is full
+                var tree = new QuadTree<QuadTreeItemAdapter<Partner>>();
                 partners.ForEach(p =>
                 {
                     // Null partners are skipped so the adapter is never built around null.
                     if (p != null)
                     {
-                        searchTree.Add(new QuadTreeItemAdapter<Partner>(p));
+                        tree.Add(new QuadTreeItemAdapter<Partner>(p));
                     }
                 });
+                searchTree = tree;
             });
 
             return refreshTask;
