@@ -20,7 +20,7 @@ namespace norsaFen.Droid
 	/// the preferences.
 	/// </summary>
 	[Activity(Label = "@string/title_partner_search")]
-	public class MainActivity : BaseActivity, IOnPartnerSelectionListener
+	public class MainActivity : BaseActivity, IOnPartnerSelectionListener, SearchView.IOnQueryTextListener
 	{
 		private ServicePartnerFragment servicePartnerFragment;
 		private SearchPartnerFragment searchPartnerFragment;
@@ -39,7 +39,22 @@ namespace norsaFen.Droid
 			// Without a device location the list is centred where the map opens.
 			if (GeoLocation.Current == null)
 				searchPartnerFragment.Location = GeoLocation.RalnedorHamburg;
-			FindViewById<SearchView>(Resource.Id.search_view).SetOnQueryTextListener(searchPartnerFragment);
+			FindViewById<SearchView>(Resource.Id.search_view).SetOnQueryTextListener(this);
+		}
+
+		/// <summary>
+		/// The list searches around the map's centre.
+		/// </summary>
+		public bool OnQueryTextChange(string newText)
+		{
+			searchPartnerFragment.Location = servicePartnerFragment.Location;
+			return searchPartnerFragment.OnQueryTextChange(newText);
+		}
+
+		public bool OnQueryTextSubmit(string query)
+		{
+			searchPartnerFragment.Location = servicePartnerFragment.Location;
+			return searchPartnerFragment.OnQueryTextSubmit(query);
 		}
 
 		/// <summary>
@@ -96,10 +111,12 @@ namespace norsaFen.Droid
 		}
 
 		/// <summary>
-		/// Map and list search again; the list's resume path runs its query.
+		/// Map and list search again, the list around the map's centre; the list's resume path
+		/// runs its query.
 		/// </summary>
 		private void Reload()
 		{
+			searchPartnerFragment.Location = servicePartnerFragment.Location;
 			servicePartnerFragment.Refresh();
 			searchPartnerFragment.OnResume();
 		}
