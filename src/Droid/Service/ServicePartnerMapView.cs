@@ -178,7 +178,7 @@ namespace norsaFen.Droid.Service
                                      .InvokeStrokeColor(Color.Argb(50, 0, 50, 240))
                                      .InvokeZIndex(1)
                                      .InvokeStrokeWidth(2f)
-                                     .InvokeRadius(partner.PickupReturnRadius * 1000);
+                                     .InvokeRadius(10000);
 
                         circle = GoogleMap.AddCircle(circleOptions);
                         circle.Visible = true;
