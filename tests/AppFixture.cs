@@ -5,6 +5,9 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Backend;
+using norsaFen.Droid;
+using norsaFen.Shared;
+using norsaFen.Shared.Data;
 using norsaFen.Droid.Tools;
 using norsaFen.Shared.Actions;
 using norsaFen.Shared.DeviceManagement;
@@ -64,6 +67,37 @@ namespace norsaFen.Tests
 			await ResetAsync();
 			Session.Current.Token = await Session.Current.LoginAsync(name, password);
 			await Session.Current.RefreshProfileAsync();
+		}
+
+		/// <summary>
+		/// Starts the app on the Android host, as a new process: on filling stations.
+		/// </summary>
+		public static AndroidHost.Phone StartApp(string language = "de")
+		{
+			PartnerCache.Instance.CategoryId = Category.IdFillingStation;
+			var phone = new AndroidHost.Phone { Language = language };
+			phone.Start(typeof(RalnedorApplication).Assembly);
+			return phone;
+		}
+
+		/// <summary>
+		/// A new phone: terms accepted, then logged in through the login screen (the demo entry without a name).
+		/// </summary>
+		public static AndroidHost.Phone LoggedIn(string name = "mmuster", string password = "geheim1", string language = "de")
+		{
+			NewHome();
+			var phone = StartApp(language);
+			phone.Tap("accept_button");
+			if (name == null)
+				phone.Tap("demo_button");
+			else
+			{
+				phone.Type("login_name", name);
+				phone.Type("login_password", password);
+				phone.Tap("login_button");
+			}
+			Assert.Equal("MainActivity", phone.TopActivity);
+			return phone;
 		}
 	}
 }

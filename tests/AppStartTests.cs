@@ -8,18 +8,11 @@ namespace norsaFen.Tests
 	/// </summary>
 	public class AppStartTests
 	{
-		static AndroidHost.Phone StartApp()
-		{
-			var phone = new AndroidHost.Phone();
-			phone.Start(typeof(RalnedorApplication).Assembly);
-			return phone;
-		}
-
 		[Fact]
 		public void Start_TermsThenLoginThenHome_AndTheStoredSessionOnTheNextStart()
 		{
 			AppFixture.NewHome();
-			using (var phone = StartApp())
+			using (var phone = AppFixture.StartApp())
 			{
 				Assert.Equal("TermsOfUsageActivity", phone.TopActivity);
 				phone.Tap("accept_button");
@@ -40,7 +33,7 @@ namespace norsaFen.Tests
 				Assert.Contains("#vehicle_name_textview \"HH-MM 4712, VW Passat Variant\"", home);
 			}
 
-			using (var phone = StartApp())
+			using (var phone = AppFixture.StartApp())
 			{
 				Assert.Equal("MainActivity", phone.TopActivity);
 				Assert.Empty(phone.Crashes);
@@ -51,7 +44,7 @@ namespace norsaFen.Tests
 		public void Start_DemoEntryOpensHomeWithLoginRetitledAndNoVehicleSwitch()
 		{
 			AppFixture.NewHome();
-			using (var phone = StartApp())
+			using (var phone = AppFixture.StartApp())
 			{
 				phone.Tap("accept_button");
 				phone.Tap("demo_button");

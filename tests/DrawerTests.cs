@@ -13,35 +13,10 @@ namespace norsaFen.Tests
 	/// </summary>
 	public class DrawerTests
 	{
-		static AndroidHost.Phone StartApp(string language = "de")
-		{
-			var phone = new AndroidHost.Phone { Language = language };
-			phone.Start(typeof(RalnedorApplication).Assembly);
-			return phone;
-		}
-
-		/// <summary>A new phone: terms accepted, then logged in (or the demo) through the login screen.</summary>
-		static AndroidHost.Phone LoggedIn(string name, string password, string language = "de")
-		{
-			AppFixture.NewHome();
-			var phone = StartApp(language);
-			phone.Tap("accept_button");
-			if (name == null)
-				phone.Tap("demo_button");
-			else
-			{
-				phone.Type("login_name", name);
-				phone.Type("login_password", password);
-				phone.Tap("login_button");
-			}
-			Assert.Equal("MainActivity", phone.TopActivity);
-			return phone;
-		}
-
 		[Fact]
 		public void Header_ShowsProfileVehicleAndAgent_TheLabelSwitchesTheStoredVehicle()
 		{
-			using (var phone = LoggedIn("mmuster", "geheim1"))
+			using (var phone = AppFixture.LoggedIn("mmuster", "geheim1"))
 			{
 				var home = phone.Screen();
 				Assert.Contains("ImageView #customer_agent_photo [joergmueller]", home);
@@ -55,10 +30,10 @@ namespace norsaFen.Tests
 				Assert.Contains("#vehicle_name_textview \"HH-MM 4713, Ford Transit Custom\"", home);
 				Assert.Contains("menu: Servicepartner | Mein Fahrzeug", home);
 			}
-			using (var phone = StartApp())
+			using (var phone = AppFixture.StartApp())
 				Assert.Contains("#vehicle_name_textview \"HH-MM 4713, Ford Transit Custom\"", phone.Screen());
 
-			using (var phone = LoggedIn("kfahrer", "geheim2"))
+			using (var phone = AppFixture.LoggedIn("kfahrer", "geheim2"))
 			{
 				var home = phone.Screen();
 				Assert.Contains("ImageView #customer_agent_photo [profile]", home);
@@ -70,7 +45,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public void InfoPages_ShowTitlePictureAndPage_WithApprovalNotesAndExportDate()
 		{
-			using (var phone = LoggedIn("mmuster", "geheim1"))
+			using (var phone = AppFixture.LoggedIn("mmuster", "geheim1"))
 			{
 				phone.Menu("Mobilitätsservice");
 				var page = phone.Screen();
@@ -95,7 +70,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public void CallButtonAndLinks_AskBeforeCalling_WithTheCostNote_OtherLinksOpenOutside()
 		{
-			using (var phone = LoggedIn("kfahrer", "geheim2", "en"))
+			using (var phone = AppFixture.LoggedIn("kfahrer", "geheim2", "en"))
 			{
 				phone.Menu("nav_damageservice");
 				Assert.Contains("| Damage hotline: 0180 5 555 010 [tel:01805555010]", phone.Screen());
@@ -122,7 +97,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public void Contact_CardsByAgentAndFeatures_ATapAsksToCallThatCard()
 		{
-			using (var phone = LoggedIn("mmuster", "geheim1"))
+			using (var phone = AppFixture.LoggedIn("mmuster", "geheim1"))
 			{
 				phone.Menu("Kontakt");
 				var screen = phone.Screen();
@@ -136,7 +111,7 @@ namespace norsaFen.Tests
 				Assert.Equal("android.intent.action.CALL tel:01805 555 020", phone.Intents.Last());
 			}
 
-			using (var phone = LoggedIn(null, null))
+			using (var phone = AppFixture.LoggedIn(null, null))
 			{
 				phone.Menu("Kontakt");
 				var screen = phone.Screen();
@@ -148,7 +123,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public void SendFeedback_SendsAMailWithAppVersionAndDevice()
 		{
-			using (var phone = LoggedIn("mmuster", "geheim1"))
+			using (var phone = AppFixture.LoggedIn("mmuster", "geheim1"))
 			{
 				phone.Menu("Feedback senden");
 				var sent = phone.Intents.Single();
@@ -161,7 +136,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public void Logout_AsksFirst_EndsTheTokenAndShowsLogin_DemoGoesStraightToLogin()
 		{
-			using (var phone = LoggedIn("kfahrer", "geheim2"))
+			using (var phone = AppFixture.LoggedIn("kfahrer", "geheim2"))
 			{
 				var token = Session.Current.Token;
 				phone.Menu("Abmelden");
@@ -176,10 +151,10 @@ namespace norsaFen.Tests
 				Assert.Equal(HttpStatusCode.Unauthorized, Profile(token));
 				Assert.False(Session.Current.IsValid);
 			}
-			using (var phone = StartApp())
+			using (var phone = AppFixture.StartApp())
 				Assert.Equal("LoginActivity", phone.TopActivity);
 
-			using (var phone = LoggedIn(null, null))
+			using (var phone = AppFixture.LoggedIn(null, null))
 			{
 				phone.Menu("Anmelden");
 				Assert.Equal("LoginActivity", phone.TopActivity);

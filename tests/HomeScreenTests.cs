@@ -12,27 +12,13 @@ namespace norsaFen.Tests
 	/// </summary>
 	public class HomeScreenTests
 	{
-		static AndroidHost.Phone LoggedIn(string language = "de")
-		{
-			AppFixture.NewHome();
-			// A new app process starts on filling stations.
-			PartnerCache.Instance.CategoryId = Category.IdFillingStation;
-			var phone = new AndroidHost.Phone { Language = language };
-			phone.Start(typeof(RalnedorApplication).Assembly);
-			phone.Tap("accept_button");
-			phone.Type("login_name", "mmuster");
-			phone.Type("login_password", "geheim1");
-			phone.Tap("login_button");
-			return phone;
-		}
-
 		static string MarkerAt(AndroidHost.Phone phone, string position) =>
 			Regex.Match(phone.Screen(), @"marker (m\d+) at " + Regex.Escape(position)).Groups[1].Value;
 
 		[Fact]
 		public void Map_OpensOnHamburgOrTheLastLocation_AndReclustersWithTheCamera()
 		{
-			using (var phone = LoggedIn())
+			using (var phone = AppFixture.LoggedIn())
 			{
 				var map = phone.Screen();
 				Assert.Contains("#map camera 53.5511,9.9937 zoom 10", map);
@@ -55,7 +41,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public void Markers_ClusterZoomsIn_PartnerShowsPanelAndSendsIntents_EmptyMapClears()
 		{
-			using (var phone = LoggedIn())
+			using (var phone = AppFixture.LoggedIn())
 			{
 				phone.Menu("Werkstatt");
 				phone.TapMarker(MarkerAt(phone, "53.5562,9.9361"));
@@ -95,7 +81,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public void Search_NearbyListByName_NothingFound_ClearedAroundTheMapCentre_RowSelects()
 		{
-			using (var phone = LoggedIn())
+			using (var phone = AppFixture.LoggedIn())
 			{
 				var nearby = phone.Screen();
 				Assert.Contains("#recyclerview (14 rows)", nearby);
@@ -123,7 +109,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public void Category_ChosenInTheDeviceLanguage_MapAndListFollow_SelectionCleared()
 		{
-			using (var phone = LoggedIn("en"))
+			using (var phone = AppFixture.LoggedIn(language: "en"))
 			{
 				Assert.Contains("options: Glass repair | Rental car | Tires | Filling station | Workshop", phone.Screen(options: true));
 				phone.TapRow("recyclerview", 0);
@@ -143,7 +129,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public void Preferences_BrandsFilterOnReturn_VehicleMakeForWorkshops_RestrictionKept()
 		{
-			using (var phone = LoggedIn())
+			using (var phone = AppFixture.LoggedIn())
 			{
 				phone.Menu("Einstellungen");
 				Assert.Contains("mbrand_4 \"Tankstellen\": Alle (choices: Aral, Esso, Jet, Shell, Total)", phone.Screen());

@@ -10,31 +10,12 @@ namespace norsaFen.Tests
 	/// </summary>
 	public class MyVehicleTests
 	{
-		static AndroidHost.Phone StartApp()
-		{
-			var phone = new AndroidHost.Phone();
-			phone.Start(typeof(RalnedorApplication).Assembly);
-			return phone;
-		}
-
-		/// <summary>A new phone, logged in through the login screen, on the home screen.</summary>
-		static AndroidHost.Phone LoggedIn(string name = "mmuster", string password = "geheim1")
-		{
-			AppFixture.NewHome();
-			var phone = StartApp();
-			phone.Tap("accept_button");
-			phone.Type("login_name", name);
-			phone.Type("login_password", password);
-			phone.Tap("login_button");
-			return phone;
-		}
-
 		static long Scalar(string sql) => Database.MainDb.ExecuteScalarAsync<long>(sql).GetAwaiter().GetResult();
 
 		[Fact]
 		public void Open_SyncsTheDriversEventsOfTheVehicle_NewestFirst()
 		{
-			using (var phone = LoggedIn())
+			using (var phone = AppFixture.LoggedIn())
 			{
 				phone.Menu("Mein Fahrzeug");
 				phone.WaitFor("Langenhorn");
@@ -57,7 +38,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public void OpenAgain_FetchesOnlyNewerEvents_ReplacesLifetimeEvents_AndWithoutTheApiListsWhatIsStored()
 		{
-			using (var phone = LoggedIn())
+			using (var phone = AppFixture.LoggedIn())
 			{
 				phone.Menu("Mein Fahrzeug");
 				phone.WaitFor("Langenhorn");
@@ -79,7 +60,7 @@ namespace norsaFen.Tests
 			Environment.SetEnvironmentVariable("NORSAFEN_API_URL", "http://127.0.0.1:9/api/mobile");
 			try
 			{
-				using (var phone = StartApp())
+				using (var phone = AppFixture.StartApp())
 				{
 					phone.Menu("Mein Fahrzeug");
 					phone.WaitFor("Langenhorn");
@@ -96,7 +77,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public void SwitchingTheVehicleInTheDrawer_ListsThatVehiclesEvents()
 		{
-			using (var phone = LoggedIn())
+			using (var phone = AppFixture.LoggedIn())
 			{
 				phone.Menu("Mein Fahrzeug");
 				phone.WaitFor("Langenhorn");
@@ -114,7 +95,7 @@ namespace norsaFen.Tests
 		public void DemoSession_ListsTheDemoEvents()
 		{
 			AppFixture.NewHome();
-			using (var phone = StartApp())
+			using (var phone = AppFixture.StartApp())
 			{
 				phone.Tap("accept_button");
 				phone.Tap("demo_button");
@@ -130,7 +111,7 @@ namespace norsaFen.Tests
 		[Fact]
 		public void Resume_ChecksVehicleDataAndHidesEntriesOfFeaturesNotActivated_OptionsMenuEmpty()
 		{
-			using (var phone = LoggedIn("kfahrer", "geheim2"))
+			using (var phone = AppFixture.LoggedIn("kfahrer", "geheim2"))
 			{
 				phone.Menu("Mein Fahrzeug");
 				phone.WaitFor("Berlin");
