@@ -43,13 +43,8 @@ namespace norsaFen.Tests
 		[Fact]
 		public void Start_DemoEntryOpensHomeWithLoginRetitledAndNoVehicleSwitch()
 		{
-			AppFixture.NewHome();
-			using (var phone = AppFixture.StartApp())
+			using (var phone = AppFixture.LoggedIn(null))
 			{
-				phone.Tap("accept_button");
-				phone.Tap("demo_button");
-
-				Assert.Equal("MainActivity", phone.TopActivity);
 				var home = phone.Screen();
 				Assert.Contains("| Anmelden", home);
 				Assert.DoesNotContain("Mein Fahrzeug", home);

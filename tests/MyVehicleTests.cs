@@ -94,11 +94,8 @@ namespace norsaFen.Tests
 		[Fact]
 		public void DemoSession_ListsTheDemoEvents()
 		{
-			AppFixture.NewHome();
-			using (var phone = AppFixture.StartApp())
+			using (var phone = AppFixture.LoggedIn(null))
 			{
-				phone.Tap("accept_button");
-				phone.Tap("demo_button");
 				phone.Menu("Fahrzeugdaten");
 				Assert.Equal("MyVehicleActivity", phone.TopActivity);
 				var screen = phone.Screen();

@@ -39,6 +39,6 @@ namespace norsaFen.Droid
 
 		public static LatLngBounds ToLatLngBounds(this GeoBounds bounds) => new LatLngBounds(bounds.Southwest.ToLatLng(), bounds.Northeast.ToLatLng());
 
-		public static LatLng GetLatLng(this Partner partner) => new LatLng(partner.Latitude, partner.Longitude);
+		public static LatLng GetLatLng(this Partner partner) => partner.Location.ToLatLng();
 	}
 }
