@@ -95,7 +95,7 @@ namespace norsaFen.Tests
 		}
 
 		[Fact]
-		public void Contact_CardsByAgentAndFeatures_ATapAsksToCallThatCard()
+		public void Contact_CardsByAgentAndFeatures_ATapAsksToCallThatCard_TheMailButtonMailsIt()
 		{
 			using (var phone = AppFixture.LoggedIn("mmuster", "geheim1"))
 			{
@@ -109,6 +109,10 @@ namespace norsaFen.Tests
 				Assert.Contains("dialog \"0180 / 55 55 020 anrufen?\": 0,14 €/Min. aus dem deutschen Festnetz", phone.Screen());
 				phone.Dialog("Ja");
 				Assert.Equal("android.intent.action.CALL tel:01805 555 020", phone.Intents.Last());
+
+				phone.Tap("mailbutton", 1);
+				Assert.DoesNotContain("dialog", phone.Screen());
+				Assert.Equal("android.intent.action.SENDTO mailto:fuhrpark@fleetservice.example", phone.Intents.Last());
 			}
 
 			using (var phone = AppFixture.LoggedIn(null, null))

@@ -271,22 +271,28 @@ namespace AndroidHost
 
 		/// <summary>
 		/// A view in a closed drawer opens it first. In a list, the item touch listeners see the down
-		/// and up events at the row first and may take the tap. Otherwise the tapped view, or the
-		/// nearest parent that listens, is clicked.
+		/// event at the row first and may take the tap; else the tapped view's touch listener sees it
+		/// and may keep the list's listeners from the up event. A touch listener that handles the
+		/// down or up event takes the tap. Otherwise the tapped view, or the nearest parent that
+		/// listens, is clicked.
 		/// </summary>
 		private static void Click(View target)
 		{
-			for (var row = target; row.Parent != null; row = row.Parent)
+			RecyclerView list = null;
+			var y = 0;
+			for (var row = target; row.Parent != null && list == null; row = row.Parent)
 				if (row is NavigationView && row.Parent is DrawerLayout drawer)
 					drawer.Open = true;
-				else if (row.Parent is RecyclerView list)
+				else if (row.Parent is RecyclerView rowList)
 				{
-					var y = row.Top + RecyclerView.RowHeight / 2;
-					if (list.TouchListeners.Any(l => l.OnInterceptTouchEvent(list, new MotionEvent(false, 10, y))) ||
-						list.TouchListeners.Any(l => l.OnInterceptTouchEvent(list, new MotionEvent(true, 10, y))))
-						return;
-					break;
+					list = rowList;
+					y = row.Top + RecyclerView.RowHeight / 2;
 				}
+			target.Parent?.RequestDisallowInterceptTouchEvent(false);
+			bool Intercepted(bool up) => list != null && !list.DisallowIntercept &&
+				list.TouchListeners.Any(l => l.OnInterceptTouchEvent(list, new MotionEvent(up, 10, y)));
+			if (Intercepted(false) || target.Touched() || Intercepted(true) || target.Touched())
+				return;
 			for (var v = target; v != null && !v.PerformClick(); v = v.Parent) { }
 		}
 

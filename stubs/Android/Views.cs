@@ -48,6 +48,15 @@ namespace Android.Views
 		public int MeasuredHeight { get; private set; }
 
 		public event EventHandler Click;
+		public event EventHandler<TouchEventArgs> Touch;
+
+		/// <summary>True when a touch listener handled the event, so the view does not click.</summary>
+		internal bool Touched()
+		{
+			var e = new TouchEventArgs();
+			Touch?.Invoke(this, e);
+			return Touch != null && e.Handled;
+		}
 		public void SetOnClickListener(IOnClickListener l) => clickListener = l;
 
 		/// <summary>False when nothing listens for clicks on this view.</summary>
@@ -108,6 +117,11 @@ namespace Android.Views
 			void OnClick(View v);
 		}
 
+		public class TouchEventArgs : EventArgs
+		{
+			public bool Handled { get; set; } = true;
+		}
+
 		public static class MeasureSpec
 		{
 			public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => (size & 0x3FFFFFFF) | (int)mode;
@@ -118,7 +132,16 @@ namespace Android.Views
 	{
 		protected ViewGroup(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
 
+		internal bool DisallowIntercept;
+
 		public int ChildCount => Children.Count;
+
+		/// <summary>Until the tap ends, this group and its parents let the touched child have it.</summary>
+		public void RequestDisallowInterceptTouchEvent(bool disallowIntercept)
+		{
+			for (ViewGroup group = this; group != null; group = group.Parent)
+				group.DisallowIntercept = disallowIntercept;
+		}
 		public View GetChildAt(int index) => index >= 0 && index < Children.Count ? Children[index] : null;
 
 		public void AddView(View child)

@@ -27,6 +27,12 @@ namespace norsaFen.Droid.Contact
             var holder = new ContactInfoViewHolder(LayoutInflater.From(context).Inflate(Resource.Layout.contact_card, parent, false));
             // The address is read at click time, since a recycled card shows another contact.
             holder.MailButtonView.Click += (sender, e) => context.StartEmail(contacts[holder.AdapterPosition].Email);
+            // The button keeps the list's ContactCardTouchListener from taking its tap as a call.
+            holder.MailButtonView.Touch += (sender, e) =>
+            {
+                parent.RequestDisallowInterceptTouchEvent(true);
+                e.Handled = false;
+            };
             return holder;
         }
 
