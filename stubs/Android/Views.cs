@@ -57,6 +57,7 @@ namespace Android.Views
 			Touch?.Invoke(this, e);
 			return Touch != null && e.Handled;
 		}
+
 		public void SetOnClickListener(IOnClickListener l) => clickListener = l;
 
 		/// <summary>False when nothing listens for clicks on this view.</summary>
@@ -142,6 +143,7 @@ namespace Android.Views
 			for (ViewGroup group = this; group != null; group = group.Parent)
 				group.DisallowIntercept = disallowIntercept;
 		}
+
 		public View GetChildAt(int index) => index >= 0 && index < Children.Count ? Children[index] : null;
 
 		public void AddView(View child)
