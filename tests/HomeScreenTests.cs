@@ -60,7 +60,7 @@ namespace norsaFen.Tests
 				phone.TapMarker(MarkerAt(phone, "53.6092,9.9581"));
 				var vw = phone.Screen();
 				Assert.Contains("at 53.6092,9.9581 azure", vw);
-				Assert.Contains("circle at 53.6092,9.9581 radius 10000 m", vw);
+				Assert.Contains("circle at 53.6092,9.9581 radius 25000 m", vw);
 				Assert.Contains("#partnerSelectionNameView \"Autohaus Nord VW\"", vw);
 				Assert.Contains("\"Hol- und Bringservice im Umkreis von 25 km · Ersatzwagen · kostenlose Wagenwäsche · kostenlose UVV-Prüfung\"", vw);
 

@@ -83,7 +83,7 @@ namespace norsaFen.Droid
 			SetupNavigationDrawer();
 			// In demo mode the login entry is retitled and vehicle switching is hidden, since a
 			// demo session shows no profile or vehicle text.
-			if (Session.Current.IsDemo)
+			if (Session.Current.IsDemo && navigationView != null)
 			{
 				var item = navigationView.Menu.FindItem(Resource.Id.nav_login);
 
@@ -135,8 +135,8 @@ namespace norsaFen.Droid
 			SetVehicleText();
 
 			Session.Current.ProfileChanged += OnProfileChanged;
-			vehicleSpinnerImageView.Click += SelectVehicle;
-			vehicleLabelTextView.Click += SelectVehicle;
+			vehicleSpinnerImageView?.Click += SelectVehicle;
+			vehicleLabelTextView?.Click += SelectVehicle;
 		}
 
 		protected override void OnPause()
@@ -144,8 +144,8 @@ namespace norsaFen.Droid
 			base.OnPause();
 
 			Session.Current.ProfileChanged -= OnProfileChanged;
-			vehicleSpinnerImageView.Click -= SelectVehicle;
-			vehicleLabelTextView.Click -= SelectVehicle;
+			vehicleSpinnerImageView?.Click -= SelectVehicle;
+			vehicleLabelTextView?.Click -= SelectVehicle;
 		}
 
 		/// <summary>
@@ -204,12 +204,12 @@ namespace norsaFen.Droid
 		public override void OnConfigurationChanged(Configuration newConfig)
 		{
 			base.OnConfigurationChanged(newConfig);
-			drawerToggle.OnConfigurationChanged(newConfig);
+			drawerToggle?.OnConfigurationChanged(newConfig);
 		}
 
 		public override bool OnOptionsItemSelected(IMenuItem item)
 		{
-			if (drawerToggle.OnOptionsItemSelected(item))
+			if (drawerToggle?.OnOptionsItemSelected(item) == true)
 				return true;
 
 			return base.OnOptionsItemSelected(item);
@@ -217,10 +217,12 @@ namespace norsaFen.Droid
 
 		/// <summary>
 		/// Fills the drawer header from the session. Profile and vehicle text are blanked when
-		/// there is no profile or the session is a demo.
+		/// there is no profile or the session is a demo. A layout without a drawer has no header.
 		/// </summary>
 		private void SetVehicleText()
 		{
+			if (profileNameTextView == null)
+				return;
 			if (Session.Current.Profile == null || Session.Current.IsDemo)
 			{
 				profileNameTextView.Text = string.Empty;

@@ -29,9 +29,10 @@ namespace norsaFen.Droid
             SetSupportActionBar(toolbar);
             SupportActionBar.SetDisplayHomeAsUpEnabled(true);
 
-            //we have created a vehicle and we need to refresh the session data
+            //we have created a vehicle and we need to refresh the session data; the screen follows
+            //through ProfileChanged instead of blocking the UI thread on the request
             if (Intent.Extras != null && Intent.Extras.GetBoolean("refreshProfile", false) )
-                Session.Current.RefreshProfileAsync().GetAwaiter().GetResult();
+                _ = Session.Current.RefreshProfileAsync();
 
             eventAdapter = new MyVehicleEventAdapter();
 

@@ -42,9 +42,8 @@ namespace norsaFen.Droid
 		{
 			if (requestCode == RequestId && grantResults.Length > 0)
 			{
-				// Only the first result is reported, so a request for several permissions resolves
-				// with the first one's grant state.
-				tcs?.TrySetResult(grantResults[0]);
+				// A request for several permissions is granted only when every one of them is.
+				tcs?.TrySetResult(grantResults.All(g => g == Permission.Granted) ? Permission.Granted : Permission.Denied);
 				tcs = null;
 			}
 		}

@@ -33,8 +33,10 @@ namespace norsaFen.Droid
 
 			Device.DeviceResolver = new AndroidDeviceResolver ();
 
+			// Android starts the first activity as soon as OnCreate returns, so the bootstrap is
+			// finished first: the activities read the session and the database it sets up.
 			using (var inputStream = Assets.Open ("main.db"))
-				await BootStrapper.ExecuteAsync (inputStream);
+				Task.Run (() => BootStrapper.ExecuteAsync (inputStream)).GetAwaiter ().GetResult ();
 
 			// The cast below holds only because the resolver assigned above is an
 			// AndroidDeviceResolver.

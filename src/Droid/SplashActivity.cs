@@ -15,9 +15,9 @@ namespace norsaFen.Droid
 	[Activity(Theme = "@style/Theme.Ralnedor.Launcher", MainLauncher = true, NoHistory = true)]
 	public class SplashActivity : AppCompatActivity
 	{
-		public override void OnCreate(Bundle savedInstanceState, PersistableBundle persistentState)
+		protected override void OnCreate(Bundle savedInstanceState)
 		{
-			base.OnCreate(savedInstanceState, persistentState);
+			base.OnCreate(savedInstanceState);
 			ApplicationLog.Track("SplashActivity.OnCreate");
 		}
 

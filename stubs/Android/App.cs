@@ -56,8 +56,6 @@ namespace Android.App
 		public FragmentManager FragmentManager => new FragmentManager(this);
 
 		protected virtual void OnCreate(Bundle savedInstanceState) { }
-		/// <summary>As on Android, calls OnCreate(Bundle).</summary>
-		public virtual void OnCreate(Bundle savedInstanceState, PersistableBundle persistentState) => OnCreate(savedInstanceState);
 		protected virtual void OnPostCreate(Bundle savedInstanceState) { }
 		protected virtual void OnResume() { }
 		protected virtual void OnPause() { }
@@ -76,13 +74,9 @@ namespace Android.App
 		public void RequestPermissions(string[] permissions, int requestCode) =>
 			Host.Current.Post(() => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Permission.Granted).ToArray()));
 
-		/// <summary>The two-argument OnCreate runs where the class overrides it (its base calls the other).</summary>
 		internal void Create()
 		{
-			if (GetType().GetMethod(nameof(OnCreate), new[] { typeof(Bundle), typeof(PersistableBundle) }).DeclaringType != typeof(Activity))
-				OnCreate(null, null);
-			else
-				OnCreate(null);
+			OnCreate(null);
 			Created = true;
 			foreach (var f in Fragments.ToList())
 				f.OnActivityCreated(null);
@@ -258,7 +252,7 @@ namespace Android.Content
 
 namespace Android.Content.PM
 {
-	public enum Permission { Granted = 0 }
+	public enum Permission { Granted = 0, Denied = -1 }
 
 	public class PackageManager : Java.Lang.Object
 	{
@@ -375,11 +369,11 @@ namespace Android.OS
 		public Bundle GetBundle(string key) => Get<Bundle>(key, null);
 		public double GetDouble(string key) => Get(key, 0d);
 		public float GetFloat(string key) => Get(key, 0f);
+		public Java.Lang.Object GetParcelable(string key) => Get<Java.Lang.Object>(key, null);
 		public void PutDouble(string key, double value) => map[key] = value;
 		public void PutFloat(string key, float value) => map[key] = value;
+		public void PutParcelable(string key, IParcelable value) => map[key] = value;
 	}
-
-	public class PersistableBundle : Java.Lang.Object { }
 
 	public enum BuildVersionCodes { M = 23, O = 26 }
 

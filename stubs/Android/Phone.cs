@@ -45,11 +45,10 @@ namespace AndroidHost
 		/// <summary>Exceptions the app let escape on the UI thread (on a phone, crashes).</summary>
 		public IReadOnlyList<Exception> Crashes => Ui(() => host.Crashes.ToList());
 
-		/// <summary>Creates the app's Application, waits for its OnCreate, then starts the launcher activity.</summary>
+		/// <summary>Creates the app's Application and runs its OnCreate, then starts the launcher activity as soon as OnCreate returns, as Android does.</summary>
 		public void Start(Assembly app)
 		{
 			host.Start(app);
-			Until(() => host.Looper.Pending == 0 && host.Looper.Quiet >= 100, TimeSpan.FromSeconds(60));
 			Do(host.Launch);
 		}
 

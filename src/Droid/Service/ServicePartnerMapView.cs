@@ -66,19 +66,21 @@ namespace norsaFen.Droid.Service
 		}
 
         /// <summary>
-        /// Camera state is written into the bundle only while a map exists; the return value comes
-        /// from the base call.
+        /// Camera state is written into the bundle only while a map exists, with the base state
+        /// inside it; without a map the base state is returned.
         /// </summary>
         protected override IParcelable OnSaveInstanceState()
 		{
             if (GoogleMap != null)
             {
                 Bundle bundle = new Bundle();
+                bundle.PutParcelable("superState", base.OnSaveInstanceState());
                 bundle.PutDouble("lat", GoogleMap.CameraPosition.Target.Latitude);
                 bundle.PutDouble("lng", GoogleMap.CameraPosition.Target.Longitude);
                 bundle.PutFloat("zoom", GoogleMap.CameraPosition.Zoom);
 
                 base.OnSaveInstanceState(bundle);
+                return bundle;
             }
 
             return base.OnSaveInstanceState();
@@ -96,6 +98,7 @@ namespace norsaFen.Droid.Service
 
 
                 cameraUpdate = CameraUpdateFactory.NewLatLngZoom(new LatLng(lat, lng), zoom);
+                base.OnRestoreInstanceState((IParcelable)bundle.GetParcelable("superState"));
                 return;
             }
 
@@ -178,7 +181,7 @@ namespace norsaFen.Droid.Service
                                      .InvokeStrokeColor(Color.Argb(50, 0, 50, 240))
                                      .InvokeZIndex(1)
                                      .InvokeStrokeWidth(2f)
-                                     .InvokeRadius(10000);
+                                     .InvokeRadius(partner.PickupReturnRadius * 1000);
 
                         circle = GoogleMap.AddCircle(circleOptions);
                         circle.Visible = true;
@@ -237,11 +240,12 @@ namespace norsaFen.Droid.Service
             // https://github.com/googlemaps/android-maps-utils/issues/231
             try
             {
-                GoogleMap.Clear();
-			    // The dictionaries are emptied only if GoogleMap.Clear does not throw.
+			    // The dictionaries are emptied first, so a throwing GoogleMap.Clear leaves no stale
+			    // entries behind for the next markers of the same partners.
 			    clusterMarkers.Clear();
 			    itemMarkers.Clear();
 			    markerItems.Clear();
+                GoogleMap.Clear();
 		    }
 		    catch (Exception)
             {
