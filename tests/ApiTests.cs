@@ -69,7 +69,9 @@ namespace norsaFen.Tests
 			Assert.Equal(TimelineEventType.Fuel, events.Single(e => e.Id == 1010).EventType);
 			Assert.Equal(TimelineEventType.ServiceCheck, events.Single(e => e.Id == 1030).EventType);
 
-			await RefreshProfile.ExecuteInBackgroundAsync();
+			// Two syncs started at once: the second waits for the first, nothing is stored twice.
+			EventSync Sync() => new EventSync(Session.Current.ApiClient, Database.MainDb) { DriverId = Session.Current.Profile.DriverId.Value, VehicleId = 4712 };
+			await Task.WhenAll(Sync().StartSync(), Sync().StartSync());
 			Assert.Equal(events.Count, await Database.MainDb.Table<TimelineEvent>().CountAsync());
 		}
 
@@ -95,6 +97,7 @@ namespace norsaFen.Tests
 
 			Assert.False(BackendServer.Tokens.ContainsKey(token));
 			Assert.False(Session.Current.IsValid);
+			Assert.Null(Session.Current.Token);
 			Assert.Empty(Session.Current.Vehicles);
 		}
 

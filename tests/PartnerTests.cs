@@ -51,10 +51,19 @@ namespace norsaFen.Tests
 		public async Task PartnerQuery_KeepsToTheProfilesBrandRestriction()
 		{
 			await AppFixture.LoginAsync();
-			var tires = await new PartnerQuery(Database.MainDb) { CategoryId = Category.IdTires, BrandId = new List<string>() }.GetPartnersAsync();
+			var query = new PartnerQuery(Database.MainDb) { CategoryId = Category.IdTires, BrandId = new List<string>() };
+			var tires = await query.GetPartnersAsync();
 
 			Assert.NotEmpty(tires);
 			Assert.All(tires, p => Assert.Equal("Continental", p.Brands));
+
+			// Two restricted brands: the partners of either.
+			Session.Current.RestrictCategoryBrands[Category.IdTires].Add("Michelin");
+			Assert.Equal(new long[] { 9, 10, 11, 12 }, (await query.GetPartnersAsync()).Select(p => p.Id).OrderBy(i => i));
+
+			// A profile without restrictions: every partner of the category.
+			await AppFixture.LoginAsync("kfahrer", "geheim2");
+			Assert.Equal(7, (await query.GetPartnersAsync()).Count);
 		}
 
 		[Fact]

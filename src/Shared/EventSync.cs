@@ -15,10 +15,10 @@ namespace norsaFen.Shared
     {
         private readonly ApiClient client;
         private readonly Database database;
-        private Task eventSyncTask;
+        private static Task eventSyncTask;
         /// <summary>
-        /// This flag is static, so a sync running in one instance makes StartSync on any other
-        /// instance return that instance's own last task, which may be null.
+        /// Flag and task are static, so a sync running in one instance makes StartSync on any
+        /// other instance return the running sync's task.
         /// </summary>
         private static bool isSyncRunning = false;
 
@@ -153,13 +153,12 @@ namespace norsaFen.Shared
 
             ApplicationLog.Track("Start Event Sync", "StartSync", "/Users/devuser/Projects/customers/quamedex/norsaFen.Shared/EventSync.cs", 117);
 
+            // The flag is set before the task starts, so a call right after this one finds it.
+            isSyncRunning = true;
             eventSyncTask = Task.Run(async () =>
            {
                try
                {
-                   // The flag is set inside the task, so two quick calls can both start a sync.
-                   isSyncRunning = true;
-
                   bool hasTimelineTable = false;
                    // Probing the table first lets the sync quietly do nothing when timeline_events
                    // does not exist yet.

@@ -42,13 +42,14 @@ namespace norsaFen.Shared.Data
 					: string.Format(query, CategoryId));
 			args.AddRange(BrandId.Select(x => (object)x.ToUpper()));
 
-			// Each session restriction adds its own equality condition. Its arguments come after
-			// the brand arguments, which matches the order of the placeholders in the text.
-			if (session.RestrictCategoryBrands.ContainsKey(CategoryId))
+			// The session's restricted brands of the category are one "in" condition, so a partner of
+			// any of them matches. Their arguments come after the brand arguments, which matches the
+			// order of the placeholders in the text.
+			if (session.RestrictCategoryBrands.ContainsKey(CategoryId) && session.RestrictCategoryBrands[CategoryId].Any())
 			{
+				query = query + "and upper(b.name) in (" + string.Join(",", session.RestrictCategoryBrands[CategoryId].Select(x => "?")) + ") ";
 				foreach (var restriction in session.RestrictCategoryBrands[CategoryId])
 				{
-					query = query + "and upper(b.name) = (?) ";
 					args.Add(restriction.ToUpper());
 				}
 			}

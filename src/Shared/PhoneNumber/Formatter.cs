@@ -20,9 +20,9 @@ namespace norsaFen.Shared.PhoneNumber
             Message result = new Message();
             result.CostInfo = string.Empty;
 
-            // The cost check runs on the raw input with only dashes removed, so a space inside the
-            // prefix hides the note.
-            if (tel.Replace("-", "").Contains("+491803") || tel.Replace("-", "").Contains("01803"))
+            // The cost check runs on the cleaned number, so separators inside the prefix still
+            // give the note.
+            if (number.Contains("+491803") || number.Contains("01803"))
             {
                 if (language == "de")
                 {
@@ -33,7 +33,7 @@ namespace norsaFen.Shared.PhoneNumber
                     result.CostInfo = "0,09 €/Min. from a german landline - max. 0,42 €/Min. via german mobile network";
                 }
             }
-            else if (tel.Replace("-", "").Contains("+491805") || tel.Replace("-", "").Contains("01805"))
+            else if (number.Contains("+491805") || number.Contains("01805"))
             {
                 if (language == "de")
                 {

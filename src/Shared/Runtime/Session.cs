@@ -432,7 +432,7 @@ namespace norsaFen.Shared.Runtime
             if (profileResponse.Profile == null)
             {
                 // Behandlung ungültiger Login
-                sessionData.LoginToken = null;
+                Token = null;
             }
 
             sessionData.Profile = profileResponse?.Profile;
@@ -473,9 +473,8 @@ namespace norsaFen.Shared.Runtime
             // filter restrict category/brand
             if (profileResponse.Profile != null)
             {
-                // May become null here if the server sends no restrictions, unlike in the
-                // constructor.
-                this.RestrictCategoryBrands = profileResponse.Profile.RestrictCategoryBrands;
+                // A profile without restrictions gives an empty collection, as in the constructor.
+                this.RestrictCategoryBrands = profileResponse.Profile.RestrictCategoryBrands ?? new Dictionary<int, List<string>>();
                 this.ActivatedFeatures = CastFeatures(profileResponse.Profile.Features);
             }
 
@@ -515,7 +514,7 @@ namespace norsaFen.Shared.Runtime
             }
 
             // Delete the login credentials
-            sessionData.LoginToken = null;
+            Token = null;
             // VehicleId, Iban, device tokens and cash expense data are not cleared here.
             sessionData.Vehicles = new List<Vehicle>();
             sessionData.FuelCards = new List<FuelCard>();
@@ -541,10 +540,10 @@ namespace norsaFen.Shared.Runtime
                     yield break;
                 }
 
-                // If no vehicle is selected this yields null and the filter below throws on
-                // CurrentVehicle.Id.
-                yield return CurrentVehicle;
-                foreach (var vehicle in sessionData.Vehicles.Where(v => v.Id != CurrentVehicle.Id))
+                // Without a selected vehicle in the list there is no current one to put first.
+                if (CurrentVehicle != null)
+                    yield return CurrentVehicle;
+                foreach (var vehicle in sessionData.Vehicles.Where(v => v.Id != CurrentVehicleId))
                 {
                     yield return vehicle;
                 }
