@@ -34,28 +34,28 @@ namespace norsaFen.Shared.droid.Clustering
         {
             if (!node.IsLeaf())
             {
-                // Children are chosen by comparing against the node's midpoints, so the child
-                // names follow the bounds given in Subdivide rather than compass direction.
+                // Children are chosen by comparing against the node's midpoints; Y grows
+                // southward, so a point below MidY lies in a northern child.
                 if (item.Point.Y < node.Bounds.MidY)
                 {
                     if (item.Point.X < node.Bounds.MidX)
                     {
-                        Add(item, node.SouthEast);
+                        Add(item, node.NorthWest);
                     }
                     else
                     {
-                        Add(item, node.SouthWest);
+                        Add(item, node.NorthEast);
                     }
                 }
                 else
                 {
                     if (item.Point.X < node.Bounds.MidX)
                     {
-                        Add(item, node.NorthEast);
+                        Add(item, node.SouthWest);
                     }
                     else
                     {
-                        Add(item, node.NorthWest);
+                        Add(item, node.SouthEast);
                     }
                 }
                 return;
@@ -87,10 +87,10 @@ namespace norsaFen.Shared.droid.Clustering
             }
 
             // Children are only visited after the node's bounds intersect the search bounds.
-            Search(searchBounds, node.NorthEast, searchResults);
-            Search(searchBounds, node.NorthWest, searchResults);
-            Search(searchBounds, node.SouthEast, searchResults);
             Search(searchBounds, node.SouthWest, searchResults);
+            Search(searchBounds, node.SouthEast, searchResults);
+            Search(searchBounds, node.NorthWest, searchResults);
+            Search(searchBounds, node.NorthEast, searchResults);
         }
     }
 }

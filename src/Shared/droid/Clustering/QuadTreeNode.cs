@@ -11,36 +11,35 @@ namespace norsaFen.Shared.droid.Clustering
         public const int MaxItemsPerNode = 8;
         public Bounds Bounds { get; }
         public List<T> Items { get; }
-        public QuadTreeNode<T> NorthEast { get; private set; }
-        public QuadTreeNode<T> NorthWest { get; private set; }
-        public QuadTreeNode<T> SouthEast { get; private set; }
         public QuadTreeNode<T> SouthWest { get; private set; }
+        public QuadTreeNode<T> SouthEast { get; private set; }
+        public QuadTreeNode<T> NorthWest { get; private set; }
+        public QuadTreeNode<T> NorthEast { get; private set; }
 
         public QuadTreeNode(Bounds bounds)
         {
             Bounds = bounds;
-            NorthEast = null;
-            NorthEast = null;
-            NorthWest = null;
-            SouthEast = null;
             SouthWest = null;
+            SouthEast = null;
+            NorthWest = null;
+            NorthEast = null;
             Items = new List<T>(MaxItemsPerNode);
         }
 
         public bool IsLeaf()
         {
             // All four children are created together, so checking one is enough.
-            return (NorthEast == null);
+            return (SouthWest == null);
         }
 
         public void Subdivide()
         {
-            // Each child covers one quarter split at MidX and MidY; the one holding the min corner
-            // of both axes is SouthEast.
-            NorthEast = new QuadTreeNode<T>(new Bounds(Bounds.MinX, Bounds.MidY, Bounds.MidX, Bounds.MaxY));
-            NorthWest = new QuadTreeNode<T>(new Bounds(Bounds.MidX, Bounds.MidY, Bounds.MaxX, Bounds.MaxY));
-            SouthEast = new QuadTreeNode<T>(new Bounds(Bounds.MinX, Bounds.MinY, Bounds.MidX, Bounds.MidY));
-            SouthWest = new QuadTreeNode<T>(new Bounds(Bounds.MidX, Bounds.MinY, Bounds.MaxX, Bounds.MidY));
+            // Each child covers one quarter split at MidX and MidY. Projected X grows eastward and
+            // Y southward, so the one holding the min corner of both axes is NorthWest.
+            SouthWest = new QuadTreeNode<T>(new Bounds(Bounds.MinX, Bounds.MidY, Bounds.MidX, Bounds.MaxY));
+            SouthEast = new QuadTreeNode<T>(new Bounds(Bounds.MidX, Bounds.MidY, Bounds.MaxX, Bounds.MaxY));
+            NorthWest = new QuadTreeNode<T>(new Bounds(Bounds.MinX, Bounds.MinY, Bounds.MidX, Bounds.MidY));
+            NorthEast = new QuadTreeNode<T>(new Bounds(Bounds.MidX, Bounds.MinY, Bounds.MaxX, Bounds.MidY));
         }
 
         public void Add(T item)

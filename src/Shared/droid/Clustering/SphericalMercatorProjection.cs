@@ -22,9 +22,9 @@ namespace norsaFen.Shared.droid.Clustering
         /// </summary>
         public static Bounds ToBounds(GeoBounds bounds)
         {
-            var northWest = ToPoint(bounds.Northeast);
-            var southEast = ToPoint(bounds.Southwest);
-            return new Bounds(southEast.X, northWest.Y, northWest.X, southEast.Y);
+            var northEast = ToPoint(bounds.Northeast);
+            var southWest = ToPoint(bounds.Southwest);
+            return new Bounds(southWest.X, northEast.Y, northEast.X, southWest.Y);
         }
     }
 }
