@@ -298,8 +298,8 @@ namespace norsaFen.Droid
 				if (vehicle?.VehicleType != null)
 				{
 					var preferences = new RalnedorPreferences(this);
-					// Stores the chosen vehicle's make as the brand preference for key 5.
-					preferences.SetBrand(5, new List<string> { vehicle.VehicleType.Make });
+					// Stores the chosen vehicle's make as the brand preference for workshops.
+					preferences.SetBrand(Category.IdWorkshop, new List<string> { vehicle.VehicleType.Make });
 				}
 				RestoreMenuItems();
 				return true;

@@ -22,7 +22,7 @@ namespace norsaFen.Droid
 
 			// From API 23 on, only permissions not yet granted are requested. If all are already
 			// held, the task completes right away.
-			if ((int)Build.VERSION.SdkInt >= 23)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
 			{
 				var requestPermissions = permission.Where(p => CheckSelfPermission(p) != Permission.Granted).ToArray();
 				if (requestPermissions.Any())

@@ -24,13 +24,13 @@ namespace norsaFen.Droid.Preferences
         public override void OnActivityCreated(Bundle savedInstanceState)
         {
             base.OnActivityCreated(savedInstanceState);
-            // Categories 1 to 5 each need a MultiSelectListPreference keyed "mbrand_<id>" in the
+            // Each category needs a MultiSelectListPreference keyed "mbrand_<id>" in the
             // preferences resource, or SetupBrands fails on a null preference.
-            SetupBrands(1);
-            SetupBrands(2);
-            SetupBrands(3);
-            SetupBrands(4);
-            SetupBrands(5);
+            SetupBrands(Category.IdGlasRepair);
+            SetupBrands(Category.IdRentalCar);
+            SetupBrands(Category.IdTires);
+            SetupBrands(Category.IdFillingStation);
+            SetupBrands(Category.IdWorkshop);
         }
 
         private void SetupBrands(int categoryId)
