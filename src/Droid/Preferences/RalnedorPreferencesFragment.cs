@@ -48,7 +48,7 @@ namespace norsaFen.Droid.Preferences
             // Only stored values that still match a current brand, compared case-insensitively, go
             // into the summary; stale values stay stored but are not shown.
             var selectedValues = data.Where(x => selected.Any(y => string.Equals(x.Name, y, StringComparison.OrdinalIgnoreCase))).Select(x => x.Name).ToList();
-            SetSummery(preference, selectedValues);
+            SetSummary(preference, selectedValues);
             preference.OnPreferenceChangeListener = this;
         }
 
@@ -65,7 +65,7 @@ namespace norsaFen.Droid.Preferences
                     selected.Add(itemString.ToString());
                 }
 
-                SetSummery(multiSelectListPreference, selected);
+                SetSummary(multiSelectListPreference, selected);
                 // Returning true lets the change be saved.
                 return true;
             }
@@ -73,7 +73,7 @@ namespace norsaFen.Droid.Preferences
             return true;
         }
 
-        private void SetSummery(MultiSelectListPreference preference, List<string> selected)
+        private void SetSummary(MultiSelectListPreference preference, List<string> selected)
         {
             // An empty selection means no brand filter, so the summary reads "Alle".
             if (!selected.Any())

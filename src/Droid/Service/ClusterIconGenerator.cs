@@ -37,10 +37,10 @@ namespace norsaFen.Droid.Service
 
 			// used to show number of markers
 			container.AddView(textView);
-			SetBackround();
+			SetBackground();
 		}
 
-		private void SetBackround() {
+		private void SetBackground() {
 			// from API 23 on resolve the color with the activity theme
 			Color color = Build.VERSION.SdkInt >= BuildVersionCodes.M ? context.Resources.GetColor(Resource.Color.primary_dark, context.Theme) : new Color(ContextCompat.GetColor(context, Resource.Color.primary_dark));
 

@@ -64,7 +64,7 @@ namespace norsaFen.Droid.Service
         {
             var view = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.recyclerview_partner, parent, false);
             var viewHolder = new ServicePartnerViewHolder(view);
-            viewHolder.SetViewHolderOnClickListenerListener(this);
+            viewHolder.SetViewHolderOnClickListener(this);
             return viewHolder;
         }
 

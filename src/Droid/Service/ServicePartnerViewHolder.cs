@@ -15,7 +15,7 @@ namespace norsaFen.Droid.Service
         public TextView InfoTextView { get; }
         public TextView DistanceTextView { get; }
 
-        private IViewHolderOnClickListener viewHolderOnClickListenerListener;
+        private IViewHolderOnClickListener viewHolderOnClickListener;
 
         public ServicePartnerViewHolder(View itemView) : base(itemView)
         {
@@ -28,9 +28,9 @@ namespace norsaFen.Droid.Service
             itemView.SetOnClickListener(this);
         }
 
-        public void SetViewHolderOnClickListenerListener(IViewHolderOnClickListener listener)
+        public void SetViewHolderOnClickListener(IViewHolderOnClickListener listener)
         {
-            viewHolderOnClickListenerListener = listener;
+            viewHolderOnClickListener = listener;
         }
 
         /// <summary>
@@ -39,9 +39,9 @@ namespace norsaFen.Droid.Service
         /// </summary>
         public void OnClick(View view)
         {
-            if (this.viewHolderOnClickListenerListener != null)
+            if (this.viewHolderOnClickListener != null)
             {
-                this.viewHolderOnClickListenerListener.OnClick(view, this.AdapterPosition);
+                this.viewHolderOnClickListener.OnClick(view, this.AdapterPosition);
             }
         }
     }
