@@ -251,7 +251,7 @@ namespace norsaFen.Droid
 							.Replace("ä", "ae");
 
 						// HACK because in case of null here crash!
-						photo = (int)this.Resources.GetIdentifier(resString, "drawable", this.PackageName);
+						photo = this.Resources.GetIdentifier(resString, "drawable", this.PackageName);
 						// GetIdentifier returns 0 when no drawable matches, so the generic profile
 						// image is used instead.
 						if (photo == 0)

@@ -165,7 +165,7 @@ namespace norsaFen.Shared
                    try
                    {
                        string lastTimelineEventQuery = "select max(id) from timeline_events";
-                       var result = await database.ExecuteScalarAsync<long>(lastTimelineEventQuery).ConfigureAwait(false);
+                       await database.ExecuteScalarAsync<long>(lastTimelineEventQuery).ConfigureAwait(false);
                        hasTimelineTable = true;
                    }
                    catch { }

@@ -31,7 +31,7 @@ namespace norsaFen.Droid.Contact
                 // Question and cost text are built from the number and the device's language
                 // code.
                 var message = Formatter.Do((string) cardView.Tag, Locale.Default.Language);
-                var builder = new AlertDialog.Builder((Activity) context, Resource.Style.Theme_Quamedex_AlertDialog);
+                var builder = new AlertDialog.Builder(context, Resource.Style.Theme_Quamedex_AlertDialog);
                 builder.SetTitle(message.Question);
                 builder.SetMessage(message.CostInfo);
                 // Not cancelable, so the user has to choose yes or no.

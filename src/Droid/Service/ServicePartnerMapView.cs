@@ -272,7 +272,6 @@ namespace norsaFen.Droid.Service
                 var bounds = GoogleMap.Projection.VisibleRegion.LatLngBounds.ToGeoBounds().ToBounds();
                 var clusters = clusterManager.GetCluster(zoom, bounds);
 
-                currentItemMarker = null;
                 ClearMap();
 
                 clusters.ForEach(c =>

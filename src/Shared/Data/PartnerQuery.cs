@@ -40,7 +40,7 @@ namespace norsaFen.Shared.Data
 				(BrandId.Any()
 					? string.Format(query + "and upper(b.name) in ({1}) ", CategoryId, string.Join(",", BrandId.Select(x => "?")))
 					: string.Format(query, CategoryId));
-			args.AddRange(BrandId.Select(x => (object)x.ToUpper()));
+			args.AddRange(BrandId.Select(x => x.ToUpper()));
 
 			// The session's restricted brands of the category are one "in" condition, so a partner of
 			// any of them matches. Their arguments come after the brand arguments, which matches the

@@ -47,16 +47,16 @@ namespace norsaFen.Shared.Data
 
 			foreach (var c in Categories)
 			{
-				List<Brand> get = null;
+				List<Brand> categoryBrands = null;
 				c.Brands.Clear();
 				await Database.MainDb.RunAsync(async db =>
 				{
 					var brands = await db
 						.QueryAsync<Brand>($"select distinct Id, Name from Brands where CategoryId = {c.Id} order by name").ConfigureAwait(false);
-					get = brands;
+					categoryBrands = brands;
 				}).ConfigureAwait(false);
 
-				c.Brands = get;
+				c.Brands = categoryBrands;
 			}
 		}
 

@@ -49,8 +49,6 @@ namespace norsaFen.Shared.Data
 		/// </summary>
 		public static IEnumerable<TimelineEvent> CreateDemoData()
 		{
-			int km = 10;
-			int kmAt = 80;
 			yield return new TimelineEvent { Id = 1, Title = "Bestellt", EventType = TimelineEventType.LifetimeEvent, EventTime = new System.DateTime(2016, 1, 2) };
 			yield return new TimelineEvent { Id = 2, Title = "Zugelassen", EventType = TimelineEventType.LifetimeEvent, EventTime = new System.DateTime(2016, 2, 2) };
 			yield return new TimelineEvent
@@ -60,7 +58,7 @@ namespace norsaFen.Shared.Data
 				EventType = TimelineEventType.Fuel,
 				Subtitle = "Hamburg, Musterstraße 42",
 				Description = "Kraftstoff Diesel, 58,96 Liter bei 10 km",
-				Kilometer = km,
+				Kilometer = 10,
 				EventTime = new System.DateTime(2016, 2, 5, 8, 10, 3)
 			};
 			yield return new TimelineEvent
@@ -70,7 +68,7 @@ namespace norsaFen.Shared.Data
 				EventType = TimelineEventType.Fuel,
 				Subtitle = "Hamburg, Beispielweg 2",
 				Description = "Kraftstoff Diesel, 53,16 Liter bei 80 km",
-				Kilometer = kmAt,
+				Kilometer = 80,
 				EventTime = new System.DateTime(2016, 2, 6, 16, 19, 3)
 			};
 		}

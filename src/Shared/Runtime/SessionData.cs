@@ -30,9 +30,6 @@ namespace norsaFen.Shared.Runtime
         /// </summary>
         public static SessionData DemoData()
         {
-            // Stored as the demo vehicle's LastMileage.
-            int requiredDeliveryCode = 1;
-
             var sessionData = new SessionData
             {
                 LoginToken = TestToken
@@ -54,7 +51,7 @@ namespace norsaFen.Shared.Runtime
             {
                 ClientId = 285,
                 Id = 1,
-                LastMileage = requiredDeliveryCode,
+                LastMileage = 1,
                 Nr = 1,
                 OrderDate = null,
                 PlateNumber = "",
