@@ -18,14 +18,11 @@ using norsaFen.Shared.Runtime;
 namespace norsaFen.Droid.Service
 {
     /// <summary>
-    /// Part Service
+    /// Fragment showing the partner map with a sliding detail panel for the partner held in
+    /// Session.Current.Partner, including street view, call, e-mail and route actions.
     /// </summary>
     public class ServicePartnerFragment : Fragment, IOnStreetViewPanoramaReadyCallback, global::Android.Gms.Maps.StreetViewPanorama.IOnStreetViewPanoramaChangeListener
     {
-        /// <summary>
-        /// Fragment showing the partner map with a sliding detail panel for the partner held in
-        /// Session.Current.Partner, including street view, call, e-mail and route actions.
-        /// </summary>
         private ServicePartnerMapView mapView;
 
         private TextView nameTextView, addressTextView, infoView;
