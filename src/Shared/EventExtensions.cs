@@ -7,7 +7,7 @@ namespace norsaFen.Shared
     {
         public static TimelineEvent ToTimelineEvent(this TimelineEventDto eventDto)
         {
-            var result = new TimelineEvent
+            return new TimelineEvent
             {
                 Id = eventDto.EventId,
                 VehicleId = eventDto.VehicleId,
@@ -19,7 +19,6 @@ namespace norsaFen.Shared
                 Subtitle = eventDto.Subtitle,
                 Description = eventDto.Description
             };
-            return result;
         }
     }
 }

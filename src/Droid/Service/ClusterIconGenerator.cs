@@ -48,9 +48,9 @@ namespace norsaFen.Droid.Service
 			shape.Paint.Color = color;
 
 			// background
-			var shape2 = new ShapeDrawable(new OvalShape());
-			shape2.Paint.Color = Android.Graphics.Color.WhiteSmoke;
-			var drawable = new LayerDrawable(new Drawable[] { shape2, shape });
+			var background = new ShapeDrawable(new OvalShape());
+			background.Paint.Color = Android.Graphics.Color.WhiteSmoke;
+			var drawable = new LayerDrawable(new Drawable[] { background, shape });
 
 			int padding = (int)(context.Resources.DisplayMetrics.Density * 3);
 			// Only the coloured oval, layer 1, is inset, so a WhiteSmoke ring shows around it. At
@@ -79,12 +79,12 @@ namespace norsaFen.Droid.Service
 
 			// Layout must run before Draw, or the view has no bounds and draws nothing.
 			container.Layout(0, 0, measuredWidth, measuredHeight);
-			Bitmap r = Bitmap.CreateBitmap(measuredWidth, measuredHeight, Bitmap.Config.Argb8888);
+			Bitmap bitmap = Bitmap.CreateBitmap(measuredWidth, measuredHeight, Bitmap.Config.Argb8888);
 			// Pixels outside the oval stay transparent on the map.
-			r.EraseColor(Color.Transparent);
-			Canvas canvas = new Canvas(r);
+			bitmap.EraseColor(Color.Transparent);
+			Canvas canvas = new Canvas(bitmap);
 			container.Draw(canvas);
-			return r;
+			return bitmap;
 		}
 	}
 }

@@ -98,8 +98,8 @@ namespace norsaFen.Droid.Service
             if (!string.IsNullOrEmpty(name))
                 partners = (await Shared.PartnerCache.Instance.SearchAsync()).Where(p => p.Name.ToLower().Contains(name.ToLower()));
             // Only the 50 closest partners are shown, with distance in kilometres ('K').
-            var lms = partners.Select(p => new LocatedPartner { Id = p.Id, Name = p.Name, Address = p.FormattedAddress, Distance = p.Location.DistanceTo(location, 'K'), Partner = p }).OrderBy(l => l.Distance).Take(50).ToList();
-            servicePartnerAdapter.SetPartner(lms);
+            var locatedPartners = partners.Select(p => new LocatedPartner { Id = p.Id, Name = p.Name, Address = p.FormattedAddress, Distance = p.Location.DistanceTo(location, 'K'), Partner = p }).OrderBy(l => l.Distance).Take(50).ToList();
+            servicePartnerAdapter.SetPartner(locatedPartners);
 
             // The last query is stored only after the results arrive, so submitting again while a
             // search runs repeats it.
