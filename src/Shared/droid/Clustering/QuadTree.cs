@@ -35,7 +35,7 @@ namespace norsaFen.Shared.droid.Clustering
             if (!node.IsLeaf())
             {
                 // Children are chosen by comparing against the node's midpoints; Y grows
-                // southward, so a point below MidY lies in a northern child.
+                // southward, so a point with a Y smaller than MidY lies in a northern child.
                 if (item.Point.Y < node.Bounds.MidY)
                 {
                     if (item.Point.X < node.Bounds.MidX)
